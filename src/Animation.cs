@@ -1,0 +1,13 @@
+/*
+ * Declares a behaviour whose Start and Update do nothing.
+ */
+using UnityEngine;
+
+public class Animation : MonoBehaviour {
+	
+	// Use this for initialization
+	void Start() {}
+	
+	// Update is called once per frame
+	void Update() {}
+}

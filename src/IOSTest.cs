@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class IOSTest : MonoBehaviour
+{
+	// Update is called once per frame
+	void Update ()
+	{
+		Vector3 rotation = Vector3.zero;
+	
+		rotation.x = -Input.acceleration.y;
+		rotation.z = Input.acceleration.x;
+		
+		transform.Rotate (new Vector3 (rotation.x, rotation.y, rotation.z)*2f);
+	}
+}

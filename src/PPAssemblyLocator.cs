@@ -1,0 +1,7 @@
+/*
+ * Declares an empty component with no fields, methods or behaviour.
+ */
+using UnityEngine;
+
+public class PPAssemblyLocator : MonoBehaviour{
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[AddComponentMenu("PolyMorpher/PolyMorpher")]
+public class PolyMorpher : PolyMorpherBase
+{
+}
