@@ -1,5 +1,5 @@
 /*
- * Cuts a sprite sheet into separate frame textures at Start and selects one into currentTexture
+ * Cuts a sprite sheet into separate frame textures at Start and shows one on its guiTexture
  * over time. Start sizes the pixel inset from the screen width relative to BaseWidth and can shift
  * it past the top or right edge. It then slices the tiles, top row first and left to right, and
  * selects the first frame. While IsPlaying, each Update advances a clock and picks the frame for
@@ -122,6 +122,7 @@ public class AnimatedGUI : MonoBehaviour {
 		} else if (Repeating) {
 			currentTime = 0;
 		}		
+		guiTexture.texture = currentTexture;
 	
 		yield return null;
 	}

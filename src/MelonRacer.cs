@@ -258,7 +258,7 @@ public class MelonRacer : Damageable, System.IComparable
 	
 	public void ChangeRollingSound(int soundIndex)
 	{
-
+		rollingAudio.clip = RollingSounds[soundIndex];
 	}
 	
 	public void ApplyGooping(GlueAreaEffect area)

@@ -89,7 +89,7 @@ public class PlayerRacingGUI : MonoBehaviour {
 	}
 	
 	private void UpdatePositionUI(){
-		if(playerRacer != null && Globals.State != Globals.RaceState.Initializing){
+		if(playerRacer != null && Globals.State != Globals.RaceState.Init){
 			
 			if(Globals.State == Globals.RaceState.Finished){
 				int place = RaceManager.FinishedRacers.IndexOf(playerRacer);

@@ -2,7 +2,7 @@ using UnityEngine;
 
 [AddComponentMenu("PolyMorpher/PolyMorpher Animator")]
 [RequireComponent(typeof(PolyMorpher))]
-[RequireComponent(typeof(Animation))]
+[RequireComponent(typeof(UnityEngine.Animation))]
 public class PolyMorpherAnimator : PolyMorpherAnimatorBase
 {
 }

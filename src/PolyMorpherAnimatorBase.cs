@@ -49,7 +49,7 @@ public class PolyMorpherAnimatorBase : MonoBehaviour
 	
 	private void Update()
 	{
-		if(GetComponent<Animation>().isPlaying)
+		if(GetComponent<UnityEngine.Animation>().isPlaying)
 			ApplyWeight(m_morpher);
 	}
 	

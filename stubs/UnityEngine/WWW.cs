@@ -1,0 +1,54 @@
+// Stand-in of the Unity engine (4.x API): WWW posts a WWWForm over real HTTP (urlencoded) through a shared
+// HttpClient that follows the machine's proxy setting. Not the engine itself.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public sealed class WWWForm
+	{
+		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+
+		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
+	}
+
+	public sealed class WWW
+	{
+		// Made at the first request, so HttpClient.DefaultProxy set before it (or http_proxy) is the one used.
+		static HttpClient client;
+		static readonly object clientLock = new object();
+		volatile bool done;
+		string body = "", failure;
+
+		public WWW(string url, WWWForm form)
+		{
+			lock (clientLock)
+				if (client == null) client = new HttpClient(new HttpClientHandler { UseProxy = true });
+			FormUrlEncodedContent content = new FormUrlEncodedContent(form.fields.ToArray());
+			Task.Run(() => Send(url, content));
+		}
+
+		async Task Send(string url, HttpContent content)
+		{
+			try
+			{
+				using (HttpResponseMessage response = await client.PostAsync(url, content))
+				{
+					if (response.IsSuccessStatusCode) body = await response.Content.ReadAsStringAsync();
+					else failure = (int)response.StatusCode + " " + (response.ReasonPhrase ?? response.StatusCode.ToString());
+				}
+			}
+			catch (Exception e)
+			{
+				failure = e.Message;
+			}
+			done = true;
+		}
+
+		public bool isDone { get { return done; } }
+		public string error { get { return done ? failure : null; } }
+		public string text { get { return done && failure == null ? body : ""; } }
+	}
+}
