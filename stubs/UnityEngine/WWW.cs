@@ -2,6 +2,7 @@
 // HttpClient that follows the machine's proxy setting. Not the engine itself.
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -16,8 +17,9 @@ namespace UnityEngine
 
 	public sealed class WWW
 	{
-		// Made at the first request, so HttpClient.DefaultProxy set before it (or http_proxy) is the one used.
+		// Made again whenever HttpClient.DefaultProxy (http_proxy, or one a test sets) has changed since.
 		static HttpClient client;
+		static IWebProxy clientProxy;
 		static readonly object clientLock = new object();
 		volatile bool done;
 		string body = "", failure;
@@ -25,12 +27,17 @@ namespace UnityEngine
 		public WWW(string url, WWWForm form)
 		{
 			lock (clientLock)
-				if (client == null) client = new HttpClient(new HttpClientHandler { UseProxy = true });
+				if (client == null || clientProxy != HttpClient.DefaultProxy)
+				{
+					clientProxy = HttpClient.DefaultProxy;
+					client = new HttpClient(new HttpClientHandler { Proxy = clientProxy, UseProxy = true });
+				}
 			FormUrlEncodedContent content = new FormUrlEncodedContent(form.fields.ToArray());
-			Task.Run(() => Send(url, content));
+			HttpClient c = client;
+			Task.Run(() => Send(c, url, content));
 		}
 
-		async Task Send(string url, HttpContent content)
+		async Task Send(HttpClient client, string url, HttpContent content)
 		{
 			try
 			{
