@@ -44,6 +44,7 @@ public class ScoreServer : IDisposable
 	
 	readonly List<ScoreEntry> scores = new List<ScoreEntry>();
 	readonly List<PiracyReport> piracyReports = new List<PiracyReport>();
+	readonly List<Dictionary<string, string>> logs = new List<Dictionary<string, string>>();
 	TcpListener listener;
 	
 	/// <summary>
@@ -64,6 +65,23 @@ public class ScoreServer : IDisposable
 	public List<PiracyReport> PiracyReports
 	{
 		get { lock (piracyReports) { return new List<PiracyReport>(piracyReports); } }
+	}
+	
+	// The log forms taken (event, data1..data3, session), in order.
+	public List<Dictionary<string, string>> Logs
+	{
+		get { lock (logs) { return new List<Dictionary<string, string>>(logs); } }
+	}
+	
+	// Keeps a score as a submit would, and returns its id.
+	public int Add(ScoreEntry score)
+	{
+		lock (scores)
+		{
+			score.Id = scores.Count + 1;
+			scores.Add(score);
+		}
+		return score.Id;
 	}
 	
 	public static void Main(string[] args)
@@ -198,6 +216,7 @@ public class ScoreServer : IDisposable
 			case "ping":
 				return "alive";
 			case "log":
+				lock (logs) { logs.Add(form); }
 				return "success";
 			case "report_piracy":
 				PiracyReport report = new PiracyReport();
@@ -250,12 +269,7 @@ public class ScoreServer : IDisposable
 		}
 		score.Name = parts[0];
 		score.Site = parts[4];
-		lock (scores)
-		{
-			score.Id = scores.Count + 1;
-			scores.Add(score);
-		}
-		return "success|scoreId=" + score.Id;
+		return "success|scoreId=" + Add(score);
 	}
 	
 	/// <summary>
