@@ -27,6 +27,7 @@ public static class Program
 		for (int i = 0; i < 120; i++)
 		{
 			Host.Step(1f / 60f);
+			System.Threading.Thread.Sleep(5);	// real time for the race-completion post to the score server
 		}
 
 		Console.WriteLine("Standings:");

@@ -88,13 +88,15 @@ public static class RaceLevel
 		step.MoveSpeed = 200;
 
 		GameObject managerObject = Make("RaceManager", null);
+		// Added first, so it starts first: the session exists before the level load is logged.
+		ServerMessenger messenger = managerObject.AddComponent<ServerMessenger>();
 		RaceManager race = managerObject.AddComponent<RaceManager>();
 		race.NumberOfLaps = 2;
 		race.FirstWaypoint = waypoints[0];
 		race.Racers = racers;
 		race.CinematicsStart = cinematicsControl;
 		race.CameraControl = cameraControl;
-		race.ServerMessenger = managerObject.AddComponent<ServerMessenger>();
+		race.ServerMessenger = messenger;
 		race.ServerMessenger.RaceManager = race;
 		race.LeftButton = MakeButton("LeftButton", 0.05f);
 		race.RightButton = MakeButton("RightButton", 0.25f);
