@@ -130,7 +130,10 @@ public class ScoreServer : IDisposable
 			{
 				return;	// stopped
 			}
-			ThreadPool.QueueUserWorkItem(delegate { Serve(client); });
+			// A thread of its own, so a busy thread pool (the game's own requests wait on it) never holds it up.
+			Thread serving = new Thread(delegate () { Serve(client); });
+			serving.IsBackground = true;
+			serving.Start();
 		}
 	}
 	
