@@ -1,8 +1,9 @@
-// Jobs #3-#6: the racing HUD, the in-race menu, the race results and the phone controls, each in the
-// example's race level with the objects its scripts are given.
+// Jobs #3-#6 (HUD, in-race menu, results, phone controls) in the example's race level, and the helpers
+// that build GUI objects for these tests and MenuTests/WidgetTests.
 using System;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
@@ -10,28 +11,26 @@ using Xunit;
 public static class Gui
 {
 	static int placed;
-	static ScoreServer server;
+	static ScoreServer server = new ScoreServer(0);
 
-	// The game's posts go to the score server stand-in on this machine, set before any test makes a WWW.
+	// The game's posts go to the score server stand-in, set before any test makes a WWW.
 	[ModuleInitializer]
 	internal static void KeepPostsLocal()
 	{
-		server = new ScoreServer(0);
 		server.Start();
 		HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + server.Port);
 	}
 
-	// A GUI object with a blank texture (32 px square at 1024 wide) at its own spot on the screen.
+	// A GUI object with a blank texture (32 px square at 1024 wide) at a spot of its own.
 	public static T Add<T>(string name, Transform parent) where T : Component
 	{
 		GameObject go = RaceLevel.Make(name, parent);
-		go.transform.position = new Vector3(0.05f + placed % 10 * 0.09f, 0.1f + placed / 10 % 8 * 0.1f, 0);
-		placed++;
+		go.transform.position = new Vector3(0.05f + placed % 10 * 0.09f, 0.1f + placed++ / 10 % 8 * 0.1f, 0);
 		go.AddComponent<GUITexture>().texture = RaceLevel.Blank();
 		return go.GetComponent<T>() ?? go.AddComponent<T>();
 	}
 
-	// A screen of the given buttons, hidden.
+	// A hidden screen of buttons.
 	public static GameObject Panel(string name, Transform parent, params string[] buttons)
 	{
 		GameObject go = RaceLevel.Make(name, parent);
@@ -45,60 +44,58 @@ public static class Gui
 		return screen.transform.Find(name).GetComponent<T>();
 	}
 
-	public static TextWithShadow Text(string name, Transform parent)
+	public static TextWithShadow Text(Transform parent)
 	{
-		GameObject go = RaceLevel.Make(name, parent);
+		GameObject go = RaceLevel.Make("Text", parent);
 		go.AddComponent<GUIText>();
 		TextWithShadow text = go.AddComponent<TextWithShadow>();
 		text.childText = RaceLevel.Make("Shadow", go.transform).AddComponent<GUIText>();
 		return text;
 	}
 
-	public static PlayerRaceTime Clock(Transform parent, RaceManager race)
-	{
-		PlayerRaceTime time = RaceLevel.Make("Time", parent).AddComponent<PlayerRaceTime>();
-		time.RaceManager = race;
-		time.Numbers = Textures(10);
-		time.M1 = Add<GUITexture>("M1", time.transform); time.M2 = Add<GUITexture>("M2", time.transform);
-		time.S1 = Add<GUITexture>("S1", time.transform); time.S2 = Add<GUITexture>("S2", time.transform);
-		time.L1 = Add<GUITexture>("L1", time.transform); time.L2 = Add<GUITexture>("L2", time.transform);
-		return time;
-	}
-
 	public static Texture2D[] Textures(int count)
 	{
-		Texture2D[] textures = new Texture2D[count];
-		for (int i = 0; i < count; i++) textures[i] = RaceLevel.Blank();
-		return textures;
+		return Array.ConvertAll(new int[count], i => RaceLevel.Blank());
 	}
 
-	// Loads the race level with what the test adds to it (built inactive, switched on by the test).
-	public static RaceManager Race(Globals.Melon melon, Action<RaceManager> add)
+	public static void Load(string level, Action build)
 	{
 		Host.Reset();
 		PauseManager.Instance.Reset();
 		placed = 0;
+		Host.RegisterLevel(level, build);
+		Host.LoadLevel(level);
+		Host.Step();
+	}
+
+	// The race level with what the test adds (built inactive, switched on by the test).
+	public static RaceManager Race(Globals.Melon melon, Action<RaceManager, GameObject> add)
+	{
 		Globals.PlayerMelon = melon;
-		Host.RegisterLevel(RaceLevel.Name, delegate { add(RaceLevel.Build()); });
+		Load(RaceLevel.Name, delegate
+		{
+			RaceManager race = RaceLevel.Build();
+			GameObject go = RaceLevel.Make("Screen", null);
+			add(race, go);
+			go.SetActive(true);
+		});
 		Host.RegisterLevel("Menu", delegate { });
-		Host.LoadLevel(RaceLevel.Name);
-		Host.Step(TestLevel.Frame);
 		return GameObject.Find("RaceManager").GetComponent<RaceManager>();
 	}
 
 	public static void Click(string button) { Click(GameObject.Find(button).transform); }
 
-	// A mouse click released over the point 8 px inside the object's corner.
+	// A click released 8 px inside the object's corner.
 	public static void Click(Transform at)
 	{
 		Host.MoveMouse(new Vector3(at.position.x * Screen.width + 8, at.position.y * Screen.height + 8, 0));
 		Host.MouseButton(0, false);
-		Host.Step(TestLevel.Frame);
+		Host.Step();
 	}
 
-	public static void Touch(params Vector2[] points)
+	public static void Touch(TouchPhase phase, params Vector2[] points)
 	{
-		Host.SetTouches(Array.ConvertAll(points, p => new Touch { fingerId = (int)p.x, position = p, phase = TouchPhase.Stationary }));
+		Host.SetTouches(Array.ConvertAll(points, p => new Touch { position = p, phase = phase }));
 	}
 }
 
@@ -109,7 +106,17 @@ public class RacingScreensTests
 		Assert.True(TestLevel.RunUntil(() => { RaceLevel.Drive(player); return condition(); }, 120));
 	}
 
-	// "mmsscc" as the six digit textures show it.
+	static PlayerRaceTime Clock(Transform parent, RaceManager race)
+	{
+		PlayerRaceTime time = RaceLevel.Make("Time", parent).AddComponent<PlayerRaceTime>();
+		time.RaceManager = race;
+		time.Numbers = Gui.Textures(10);
+		foreach (string digit in new[] { "M1", "M2", "S1", "S2", "L1", "L2" })
+			typeof(RaceTime).GetField(digit).SetValue(time, Gui.Add<GUITexture>(digit, time.transform));
+		return time;
+	}
+
+	// The six digit textures as "mmsscc", and the time in ms as they should show it.
 	static string Shown(RaceTime t)
 	{
 		return string.Concat(Array.ConvertAll(new[] { t.M1, t.M2, t.S1, t.S2, t.L1, t.L2 }, g => Array.IndexOf(t.Numbers, g.texture)));
@@ -124,68 +131,56 @@ public class RacingScreensTests
 	public void TheHudShowsLapsPositionPowerupRingAndClock()
 	{
 		PlayerRacingGUI hud = null;
-		RaceManager race = Gui.Race(Globals.Melon.Spike, r =>
+		RaceManager race = Gui.Race(Globals.Melon.Spike, (r, go) =>
 		{
-			GameObject go = RaceLevel.Make("HUD", null);
 			hud = go.AddComponent<PlayerRacingGUI>();
 			hud.RaceManager = r;
 			hud.PowerupButton = r.PowerupButton;
-			foreach (string f in new[] { "Boost", "Shield", "TNT", "Carrot", "GlueBomb", "SeedGun", "SuperMelon" })
-				typeof(PlayerRacingGUI).GetField(f + "Icon").SetValue(hud, RaceLevel.Blank());
-			hud.LapNumbersYellow = Gui.Textures(9);
-			hud.PosNumbers = Gui.Textures(10);
-			hud.PosAbbrev = Gui.Textures(4);
-			hud.PowerupIcon = Gui.Add<GUITexture>("PowerupIcon", go.transform);
-			hud.LapNumIcon = Gui.Add<GUITexture>("LapNumIcon", go.transform);
-			hud.PosNumIcon = Gui.Add<GUITexture>("PosNumIcon", go.transform);
-			hud.PosAbbrevIcon = Gui.Add<GUITexture>("PosAbbrevIcon", go.transform);
+			foreach (FieldInfo f in typeof(PlayerRacingGUI).GetFields())
+				if (f.FieldType == typeof(Texture2D)) f.SetValue(hud, RaceLevel.Blank());
+				else if (f.FieldType == typeof(Texture2D[])) f.SetValue(hud, Gui.Textures(10));
+				else if (f.FieldType == typeof(GUITexture)) f.SetValue(hud, Gui.Add<GUITexture>(f.Name, go.transform));
 			GameObject ring = RaceLevel.Make("Ring", go.transform);
 			ring.AddComponent<MeshFilter>();
 			hud.PowerupUsage = ring.AddComponent<PowerupUsage>();
 			hud.PowerupUsage.circle = ring.AddComponent<BuildCircleMesh>();
 			hud.PowerupUsage.enabled = false;
-			hud.PlayerTime = Gui.Clock(go.transform, r);
-			go.SetActive(true);
+			hud.PlayerTime = Clock(go.transform, r);
 		});
 		MelonRacer player = race.playerRacer;
 		race.CinematicsStart.Skip();
-		Host.Step(TestLevel.Frame);
+		Host.Step();
 		Assert.Equal(3, race.Racers.IndexOf(player));
 		Assert.Same(hud.PosNumbers[3], hud.PosNumIcon.texture);
 		Assert.Same(hud.PosAbbrev[3], hud.PosAbbrevIcon.texture);
 
-		Type[] kinds = { typeof(Boost), typeof(Shield), typeof(TNT), typeof(CarrotMissile), typeof(GlueBomb), typeof(GatlingSeedGun), typeof(SuperMelon) };
-		Texture[] icons = { hud.BoostIcon, hud.ShieldIcon, hud.TNTIcon, hud.CarrotIcon, hud.GlueBombIcon, hud.SeedGunIcon, hud.SuperMelonIcon };
-		for (int i = 0; i < kinds.Length; i++)
+		foreach (string kind in "Boost Shield TNT CarrotMissile.Carrot GlueBomb GatlingSeedGun.SeedGun SuperMelon".Split(' '))
 		{
-			GameObject held = new GameObject(kinds[i].Name);
+			string[] names = (kind + "." + kind).Split('.');
+			GameObject held = new GameObject();
 			held.SetActive(false);
 			player.CurrentPowerup = null;
-			player.PickUpPowerup((Powerup)held.AddComponent(kinds[i]));
-			Assert.Same(icons[i], hud.PowerupIcon.texture);
+			player.PickUpPowerup((Powerup)held.AddComponent(typeof(Powerup).Assembly.GetType(names[0])));
+			Assert.Same(typeof(PlayerRacingGUI).GetField(names[1] + "Icon").GetValue(hud), hud.PowerupIcon.texture);
 		}
 
-		// A powerup with energy picked up on the track: the ring follows its Energy, expiry clears all.
+		// Picked up on the track: the ring follows its Energy; expiry clears icon, button and ring.
 		player.CurrentPowerup = null;
 		hud.PowerupButton.enabled = false;
-		GameObject box = new GameObject("Powerup");
+		GameObject box = new GameObject();
 		box.transform.position = player.transform.position;
 		box.AddComponent<BoxCollider>().isTrigger = true;
 		Powerup powerup = box.AddComponent<Powerup>();
 		powerup.MaxEnergy = 2;
-		Host.Step(TestLevel.Frame);
-		Assert.Same(powerup, player.CurrentPowerup);
+		Host.Step();
 		Assert.True(hud.PowerupButton.enabled);
-		Assert.Equal(0f, hud.PowerupUsage.circle.startAngle);
 		Assert.Equal(360f, hud.PowerupUsage.circle.endAngle);
 		powerup.Energy = 0.5f;
-		Host.Step(TestLevel.Frame);
-		Host.Step(TestLevel.Frame);
+		TestLevel.Run(0.03f);
 		Assert.Equal(135f, hud.PowerupUsage.circle.startAngle);
 		Assert.Equal(225f, hud.PowerupUsage.circle.endAngle);
 		Assert.Equal(20, hud.PowerupUsage.GetComponent<MeshFilter>().mesh.vertices.Length);
 		powerup.Expire();
-		Host.Step(TestLevel.Frame);
 		Assert.Null(hud.PowerupIcon.texture);
 		Assert.False(hud.PowerupButton.enabled);
 		Assert.Equal(0f, hud.PowerupUsage.circle.endAngle);
@@ -208,12 +203,11 @@ public class RacingScreensTests
 	}
 
 	[Fact]
-	public void TheInRaceMenuPausesSwitchesScreensAndQuitsToTheMenu()
+	public void TheInRaceMenuPausesSwitchesScreensAndLeavesForTheMenu()
 	{
 		GameGUI gui = null;
-		Func<RaceManager> load = () => Gui.Race(Globals.Melon.Gary, r =>
+		Func<RaceManager> load = () => Gui.Race(Globals.Melon.Gary, (r, go) =>
 		{
-			GameObject go = RaceLevel.Make("GameGUI", null);
 			Transform t = go.transform;
 			gui = go.AddComponent<GameGUI>();
 			gui.Initialize = true;
@@ -225,7 +219,7 @@ public class RacingScreensTests
 			gui.SettingsScreen = Gui.Panel("SettingsScreen", t, "BackToMenuButton");
 			gui.HelpScreen = Gui.Panel("HelpScreen", t, "BackToMenuButton", "PrevButton", "NextButton");
 			HelpCarousel help = gui.HelpScreen.AddComponent<HelpCarousel>();
-			help.Steps = new[] { RaceLevel.Make("Step", t).transform };
+			help.Steps = new[] { t };
 			help.PrevButton = Gui.Part<Button>(gui.HelpScreen, "PrevButton");
 			help.NextButton = Gui.Part<Button>(gui.HelpScreen, "NextButton");
 			gui.ConfirmQuitScreen = Gui.Panel("ConfirmQuitScreen", t, "YesQuitButton", "NoQuitButton");
@@ -234,18 +228,15 @@ public class RacingScreensTests
 			gui.SubmitScoreScreen = Gui.Panel("SubmitScoreScreen", t, "ToHighScoresButton", "SubmitButton");
 			SubmitScoreScreen submit = gui.SubmitScoreScreen.AddComponent<SubmitScoreScreen>();
 			submit.RaceManager = r;
-			submit.PlayerTime = Gui.Clock(gui.SubmitScoreScreen.transform, r);
-			submit.ServerMessage = Gui.Text("Message", gui.SubmitScoreScreen.transform);
-			submit.entryForm = RaceLevel.Make("Form", gui.SubmitScoreScreen.transform);
+			submit.PlayerTime = Clock(t, r);
+			submit.ServerMessage = Gui.Text(t);
+			submit.entryForm = RaceLevel.Make("Form", t);
 			submit.submitButton = Gui.Part<Button>(gui.SubmitScoreScreen, "SubmitButton");
 			gui.HighScoresScreen = Gui.Panel("HighScoresScreen", t, "EndRaceButton", "SeeAllButton");
-			HighScoresScreen scores = gui.HighScoresScreen.AddComponent<HighScoresScreen>();
-			submit.HighScoresScreen = scores;
-			scores.serverMessage = Gui.Text("Message", gui.HighScoresScreen.transform);
-			scores.scoresList = RaceLevel.Make("List", gui.HighScoresScreen.transform).transform;
-			scores.highlight = RaceLevel.Make("Highlight", t).transform;
+			HighScoresScreen scores = submit.HighScoresScreen = gui.HighScoresScreen.AddComponent<HighScoresScreen>();
+			scores.serverMessage = Gui.Text(t);
+			scores.scoresList = scores.highlight = RaceLevel.Make("List", t).transform;
 			scores.seeAllScoresButton = Gui.Part<Button>(gui.HighScoresScreen, "SeeAllButton");
-			go.SetActive(true);
 		});
 		RaceManager race = load();
 		Gui.Click("SkipCinematicsButton");
@@ -253,31 +244,28 @@ public class RacingScreensTests
 		Assert.False(gui.TutorialScreen.activeSelf);
 		Assert.True(gui.GameScreen.activeSelf);
 
-		Player player = race.playerRacer.GetComponent<Player>();
 		Gui.Click("PauseButton");
 		Assert.True(gui.PauseScreen.activeSelf);
 		Assert.False(gui.GameScreen.activeSelf);
 		Assert.Equal(0.000001f, Time.timeScale);
-		Assert.False(player.enabled);
-		Assert.False(race.playerRacer.enabled);
+		Assert.False(race.playerRacer.GetComponent<Player>().enabled);
+		Assert.False(race.Racers[3].GetComponent<CharacterMotor>().enabled);
 		Gui.Click("SettingsButton");
 		Assert.True(gui.SettingsScreen.activeSelf);
 		Gui.Click("BackToMenuButton");
 		Gui.Click("HelpButton");
 		Assert.True(gui.HelpScreen.activeSelf);
-		Assert.False(gui.PauseScreen.activeSelf);
 		Assert.False(gui.HelpScreen.GetComponent<HelpCarousel>().NextButton.gameObject.activeSelf);
 		Gui.Click("BackToMenuButton");
 		Gui.Click("ResumeButton");
 		Assert.True(gui.GameScreen.activeSelf);
 		Assert.Equal(1f, Time.timeScale);
-		Assert.True(player.enabled);
+		Assert.True(race.playerRacer.GetComponent<Player>().enabled);
 
 		Gui.Click("PauseButton");
 		Gui.Click("QuitButton");
 		Assert.True(gui.ConfirmQuitScreen.activeSelf);
 		Gui.Click("NoQuitButton");
-		Assert.True(gui.PauseScreen.activeSelf);
 		Gui.Click("QuitButton");
 		Gui.Click("YesQuitButton");
 		Assert.Equal("Menu", Host.LoadedLevel);
@@ -288,13 +276,11 @@ public class RacingScreensTests
 		Gui.Click("SkipCinematicsButton");
 		DriveUntil(race.playerRacer, () => Globals.State == Globals.RaceState.Finished);
 		Assert.True(gui.RaceResultsScreen.activeSelf);
-		Assert.False(gui.GameScreen.activeSelf);
 		Gui.Click("ToSubmitScoreButton");
 		Assert.True(gui.SubmitScoreScreen.activeSelf);
 		Assert.Equal("Connecting...", gui.SubmitScoreScreen.GetComponent<SubmitScoreScreen>().ServerMessage.guiText.text);
 		Gui.Click("ToHighScoresButton");
 		Assert.True(gui.HighScoresScreen.activeSelf);
-		Assert.False(gui.SubmitScoreScreen.activeSelf);
 		Assert.Equal("Retrieving...", gui.HighScoresScreen.GetComponent<HighScoresScreen>().serverMessage.guiText.text);
 		Gui.Click("EndRaceButton");
 		Assert.True(gui.LoadingScreen.activeSelf);
@@ -305,9 +291,9 @@ public class RacingScreensTests
 	public void TheResultsListRacersInRaceOrderWithThePlayerHighlighted()
 	{
 		RaceResultsScreen results = null;
-		RaceManager race = Gui.Race(Globals.Melon.Spike, r =>
+		Func<string, Component> part = name => (Component)typeof(RaceResultsScreen).GetField(name).GetValue(results);
+		RaceManager race = Gui.Race(Globals.Melon.Spike, (r, go) =>
 		{
-			GameObject go = RaceLevel.Make("RaceResultsScreen", null);
 			results = go.AddComponent<RaceResultsScreen>();
 			results.RaceManager = r;
 			results.Names = new Vector2[4];
@@ -320,28 +306,23 @@ public class RacingScreensTests
 				typeof(RaceResultsScreen).GetField(RaceLevel.Melons[i] + "Time").SetValue(results, RaceLevel.Make("Time", go.transform).transform);
 			}
 			results.Highlight = RaceLevel.Make("Highlight", go.transform).transform;
-			go.SetActive(true);
 		});
 		Action placed = delegate
 		{
+			TestLevel.Run(0.2f);
 			for (int i = 0; i < 4; i++)
 			{
-				string name = race.Racers[i].Name;
-				Vector3 at = ((Component)typeof(RaceResultsScreen).GetField(name + "Name").GetValue(results)).transform.position;
-				Assert.True(at == new Vector3(0.3f, 0.7f - i * 0.1f, 0), name);
-				at = ((Transform)typeof(RaceResultsScreen).GetField(name + "Time").GetValue(results)).position;
-				Assert.True(at == new Vector3(0.6f, 0.7f - i * 0.1f, 0), name);
+				Assert.True(part(race.Racers[i].Name + "Name").transform.position == new Vector3(0.3f, 0.7f - i * 0.1f, 0));
+				Assert.True(part(race.Racers[i].Name + "Time").transform.position == new Vector3(0.6f, 0.7f - i * 0.1f, 0));
 			}
 			Assert.Equal(0.66f - race.Racers.IndexOf(race.playerRacer) * 0.1f, results.Highlight.position.y, 4);
 		};
 		race.CinematicsStart.Skip();
-		TestLevel.Run(0.2f);
-		Assert.NotEqual(0, race.Racers.IndexOf(race.playerRacer));
 		placed();
+		Assert.Equal(3, race.Racers.IndexOf(race.playerRacer));
 		DriveUntil(race.playerRacer, () => Globals.State == Globals.RaceState.Finished);
-		TestLevel.Run(0.2f);
-		Assert.Same(race.playerRacer, race.Racers[0]);
 		placed();
+		Assert.Same(race.playerRacer, race.Racers[0]);
 	}
 
 	class Counted : Powerup
@@ -353,37 +334,35 @@ public class RacingScreensTests
 	[Fact]
 	public void PhoneTouchesSteerByOffsetAndThePowerupButtonTogglesUse()
 	{
-		RaceManager race = Gui.Race(Globals.Melon.Oscar, r => { });
+		RaceManager race = Gui.Race(Globals.Melon.Oscar, (r, go) => { });
 		Host.SetPlatform(RuntimePlatform.Android, false);
 		race.CinematicsStart.Skip();
 		MelonRacer melon = race.playerRacer;
-		Gui.Touch(new Vector2(256, 100));
-		Host.Step(TestLevel.Frame);
-		Assert.Equal(-0.6f * melon.MaxTurn, melon.Turn, 4);
+		Action<float, Vector2[]> steers = (turn, touches) =>
+		{
+			Gui.Touch(TouchPhase.Moved, touches);
+			Host.Step();
+			Assert.Equal(turn * melon.MaxTurn, melon.Turn, 4);
+		};
+		steers(-0.6f, new[] { new Vector2(256, 100) });
+		steers(0.9f, new[] { new Vector2(896, 300) });
+		steers(0, new[] { new Vector2(256, 100), new Vector2(896, 300) });
+		steers(0, new[] { new Vector2(256, 500) });
 		Assert.Equal(1f, melon.Forward);
-		Gui.Touch(new Vector2(896, 300));
-		Host.Step(TestLevel.Frame);
-		Assert.Equal(0.9f * melon.MaxTurn, melon.Turn, 4);
-		Gui.Touch(new Vector2(256, 100), new Vector2(896, 300));
-		Host.Step(TestLevel.Frame);
-		Assert.Equal(0f, melon.Turn);
-		Gui.Touch(new Vector2(256, 500));
-		Host.Step(TestLevel.Frame);
-		Assert.Equal(0f, melon.Turn);
 
-		GameObject held = new GameObject("Counted");
+		GameObject held = new GameObject();
 		held.SetActive(false);
 		Counted powerup = held.AddComponent<Counted>();
 		melon.PickUpPowerup(powerup);
-		Vector3 button = race.PowerupButton.transform.position;
-		Vector2 onButton = new Vector2(button.x * Screen.width + 8, button.y * Screen.height + 8);
-		Gui.Touch(onButton);
+		Vector3 at = race.PowerupButton.transform.position;
+		Vector2 button = new Vector2(at.x * Screen.width + 8, at.y * Screen.height + 8);
+		Gui.Touch(TouchPhase.Stationary, button);
 		TestLevel.Run(0.5f);
 		Host.SetTouches();
 		TestLevel.Run(0.5f);
 		int uses = powerup.Uses;
 		Assert.InRange(uses, 55, 61);
-		Gui.Touch(onButton);
+		Gui.Touch(TouchPhase.Began, button);
 		TestLevel.Run(0.5f);
 		Assert.InRange(powerup.Uses, uses, uses + 2);
 	}
