@@ -3,39 +3,25 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using UnityEngine;
 using Xunit;
 
 public class OnlineTests : IDisposable
 {
-	// Whatever test runs first, the game's posts go to a stand-in on this machine.
-	static ScoreServer shared;
-	[ModuleInitializer]
-	internal static void PointAtStandIn()
-	{
-		shared = new ScoreServer(0);
-		shared.Start();
-		PointAt(shared);
-	}
-	static void PointAt(ScoreServer s) { HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + s.Port); }
-
 	readonly ScoreServer server = new ScoreServer(0);
 
 	public OnlineTests()
 	{
 		Host.Reset();
 		server.Start();
-		PointAt(server);
+		TestLevel.PointAt(server);
 	}
 
 	public void Dispose()
 	{
 		server.Dispose();
-		PointAt(shared);
+		TestLevel.PointAt(TestLevel.Server);
 	}
 
 	// Runs frames, giving the posts real time, until the condition holds, the game seconds pass or 10 s

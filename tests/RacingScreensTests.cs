@@ -1,9 +1,6 @@
 // Jobs #3-#6 in the example's race level; Gui builds and clicks GUI objects for the tests.
 using System;
-using System.Net;
-using System.Net.Http;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 using static Gui;
@@ -14,15 +11,6 @@ using static Xunit.Assert;
 public static class Gui
 {
 	static int placed;
-	static ScoreServer server = new ScoreServer(0);
-
-	// Posts go to the score server stand-in, set before any test makes a WWW.
-	[ModuleInitializer]
-	internal static void KeepPostsLocal()
-	{
-		server.Start();
-		HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + server.Port);
-	}
 
 	// A GUI object with a blank texture (32 px square at 1024 wide) at a spot of its own.
 	public static T Add<T>(string name, Transform parent) where T : Component

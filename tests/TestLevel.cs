@@ -1,10 +1,24 @@
 // Test helpers: a fresh engine and the example's race level (set up: every Start has run), run frame by frame.
 using System;
+using System.Net;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public static class TestLevel
 {
 	public const float Frame = 1f / 60f;
+	public static readonly ScoreServer Server = new ScoreServer(0);
+
+	// From the first test on, posts to the game's fixed score-server address go to a stand-in here.
+	[ModuleInitializer]
+	internal static void KeepPostsLocal()
+	{
+		Server.Start();
+		PointAt(Server);
+	}
+
+	public static void PointAt(ScoreServer server) { HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + server.Port); }
 
 	public static RaceManager LoadRace(Globals.Melon melon)
 	{
