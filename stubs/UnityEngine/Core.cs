@@ -45,7 +45,7 @@ namespace UnityEngine
 		public static Object Instantiate(Object original)
 		{
 			Object copy = Cloner.Clone(original);
-			if (copy is GameObject) copy.name = original.name + "(Clone)";
+			if (copy is GameObject || copy is Component) copy.name = original.name + "(Clone)";
 			return copy;
 		}
 
