@@ -8,7 +8,7 @@ namespace UnityEngine
 {
 	public static class Host
 	{
-		static Host() { Reset(); }
+		static Host() { Defaults(); }
 
 		// Runs one frame of the given length (unscaled seconds).
 		public static void Step(float seconds) { Runtime.Step(seconds); }
@@ -19,6 +19,11 @@ namespace UnityEngine
 		{
 			Runtime.Clear();
 			Runtime.levels.Clear();
+			Defaults();
+		}
+
+		static void Defaults()
+		{
 			Time.time = 0f;
 			Time.deltaTime = 0f;
 			Time.timeScale = 1f;
