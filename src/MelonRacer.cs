@@ -191,7 +191,7 @@ public class MelonRacer : Damageable, System.IComparable
 				mv = Vector3.forward;
 			}
 			
-			Motor.movement.maxForwardSpeed = (originalMaxSpeed + SpeedBoost + PowerupSpeedBoost) * Mathf.Clamp(Forward, 0, 1);
+			Motor.movement.maxForwardSpeed = (originalMaxSpeed + SpeedBoost + PowerupSpeedBoost) * Mathf.Clamp(Forward, 0, 1) * (goopedBy != null ? goopedBy.SlowFactor : 1);
 			Motor.movement.maxGroundAcceleration = originalAcceleration + PowerupAccelerationBoost;
 			
 			

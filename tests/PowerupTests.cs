@@ -347,6 +347,7 @@ public class PowerupTests : IDisposable
 		MelonRacer[] racers = { player, shielded };
 		bool[] slowed = new bool[2];
 		float[] last = new float[2];
+		float fastestInside = 0;
 		Host.SetKey(KeyCode.Space, true);
 		shielded.Forward = 1;
 		TestLevel.RunUntil(() =>
@@ -356,9 +357,11 @@ public class PowerupTests : IDisposable
 				slowed[i] |= Speed(racers[i]) < last[i] / 2;
 				last[i] = Speed(racers[i]);
 			}
+			if (slowed[0] && Vector3.Distance(aim, player.transform.position) < 2) fastestInside = Math.Max(fastestInside, Speed(player));
 			return false;
 		}, 2);
 		Assert.Equal(new[] { true, false }, slowed);
+		Assert.InRange(fastestInside, 0.1f, 15 * glue.SlowFactor + 0.1f);
 		Assert.True(TestLevel.RunUntil(() => Gone("Glue(Clone)"), 1.5f));
 	}
 
