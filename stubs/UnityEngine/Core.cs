@@ -197,7 +197,7 @@ namespace UnityEngine
 				{
 					Runtime.StopCoroutines(b, null);
 					Runtime.CancelInvokes(b, null);
-					if (b.awoken) Messages.Call(b, "OnDisable");
+					if (b.awoken && b.enabled) Messages.Call(b, "OnDisable");
 				}
 		}
 
