@@ -27,8 +27,9 @@ public static class RaceLevel
 	{
 		built.Clear();
 
+		// The ground's top is at -1.2, so racers ride at y = -0.2, where MelonRacer holds a floating one.
 		GameObject ground = Make("Ground", null);
-		ground.transform.position = new Vector3(0, -0.5f, 0);
+		ground.transform.position = new Vector3(0, -1.7f, 0);
 		ground.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
 
 		Waypoint[] waypoints = new Waypoint[WaypointCount];
@@ -113,7 +114,7 @@ public static class RaceLevel
 	public static Vector3 TrackPoint(int index)
 	{
 		float a = index * 2 * Mathf.PI / WaypointCount;
-		return new Vector3(Mathf.Sin(a) * TrackRadius, 1f, Mathf.Cos(a) * TrackRadius);
+		return new Vector3(Mathf.Sin(a) * TrackRadius, -0.2f, Mathf.Cos(a) * TrackRadius);
 	}
 
 	// Holds Space and the arrow key that turns the racer toward its next waypoint, as a player would.

@@ -66,8 +66,7 @@ public class AnimatedGUI : MonoBehaviour {
 		// columns and rows.
 		int tY = Rows - 1;
 		int c = 0;
-		// The loop runs NumOfFrames - 1 times; with NumOfFrames 8 it builds frames 0 to 6.
-		for(int i = 0; i < NumOfFrames - 1; i++) {
+		for(int i = 0; i < NumOfFrames; i++) {
 			int tX = tileWidth * (c);
 			int dY = tileHeight * tY;
 			
@@ -108,6 +107,7 @@ public class AnimatedGUI : MonoBehaviour {
 	// Used for OffsetGUI.
 	public void Initialize() {
 		currentTexture = frames[0];
+		guiTexture.texture = currentTexture;
 	}
 	
 	// Changes the texture's current spritesheet location based 
@@ -117,7 +117,7 @@ public class AnimatedGUI : MonoBehaviour {
 		// For example, at 12 frames per second, 0.5 seconds gives index 6.
 		int index = (int)(currentTime * FramesPerSecond);
 		// Without Repeating, the clock keeps running and the last selected frame stays.
-		if (index < NumOfFrames-1) {
+		if (index < NumOfFrames) {
 			currentTexture = frames[index];
 		} else if (Repeating) {
 			currentTime = 0;

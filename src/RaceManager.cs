@@ -1,9 +1,9 @@
 /*
  * Starts and joins the race. At set-up every racer gets this manager and the first waypoint, the
- * racer named by Globals.PlayerMelon becomes the player (tag "Player", driven by its Player, followed
- * by the camera, handed the on-screen buttons) and the level load is logged. Once every Start has
- * run, RaceInitialized is raised and the intro cinematics play; when they finish or are skipped the
- * race starts. Reaching the start waypoint counts a lap, and a racer past NumberOfLaps finishes; the
+ * racer named by Globals.PlayerMelon becomes the player (tag "Player", driven by its Player, handed
+ * the on-screen buttons) and the level load is logged. Once every Start has run, RaceInitialized is
+ * raised and the intro cinematics play; when they finish or are skipped the race starts and the
+ * camera follows the player. Reaching the start waypoint counts a lap, and a racer past NumberOfLaps finishes; the
  * player finishing ends the race. Racers that need a respawn are brought back after RespawnDelay.
  */
 using UnityEngine;
@@ -57,7 +57,6 @@ public class RaceManager : MonoBehaviour
 		player.RegisterButtonControls(LeftButton, RightButton, StopButton, PowerupButton);
 		player.Init();
 		player.enabled = true;
-		CameraControl.MyMelon = playerRacer;
 
 		ServerMessenger.LogLevelLoaded();
 	}
@@ -84,6 +83,7 @@ public class RaceManager : MonoBehaviour
 		started = true;
 		Globals.State = Globals.RaceState.Started;
 		RaceStartTime = Time.time;
+		CameraControl.MyMelon = playerRacer;
 		Raise(PostRaceStarted);
 	}
 

@@ -445,6 +445,13 @@ public class PowerupTests : IDisposable
 		Assert.False(player.IsShielded);
 		Assert.Equal(20, player.Motor.movement.gravity);
 		Assert.Same(super.EndSound, player.audio.PlayedClips[player.audio.PlayedClips.Count - 1]);
+		// Back on the ground, the owner drives on.
+		Vector3 at = player.transform.position;
+		Host.SetKey(KeyCode.Space, true);
+		TestLevel.Run(1);
+		Assert.True(player.Motor.IsGrounded());
+		Assert.InRange(player.transform.position.y, -0.3f, -0.1f);
+		Assert.True(Vector3.Distance(at, player.transform.position) > 5);
 	}
 
 	[Fact]

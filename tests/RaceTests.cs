@@ -15,7 +15,11 @@ public class RaceTests
 		Assert.Equal("Player", player.tag);
 		Assert.Same(race.FirstWaypoint, player.NextWaypoint);
 
-		Assert.True(TestLevel.RunUntil(() => started, 10), "the intro cinematics end and the race starts");
+		Transform cam = Camera.main.transform;
+		CinematicStep step = race.CinematicsStart.GetComponentInChildren<CinematicStep>();
+		float off = 0;
+		Assert.True(TestLevel.RunUntil(() => { if (!started) off = System.Math.Max(off, Vector3.Angle(step.EndPoint - cam.position, step.EndPoint - step.StartPoint)); return started; }, 10), "the intro cinematics end and the race starts");
+		Assert.True(off < 1f, "the camera keeps to the intro path until the race starts");
 		Assert.Equal(Globals.RaceState.Started, Globals.State);
 		int laps = 0;
 		player.LapCompleted += delegate { laps++; };

@@ -57,13 +57,19 @@ public class WidgetTests
 		anim.NumOfFrames = 8;
 		anim.FramesPerSecond = 10;
 		anim.IsPlaying = anim.Repeating = true;
+		AnimatedGUI still = Add<AnimatedGUI>("Still", t);
+		still.SpriteSheet = anim.SpriteSheet;
+		still.Columns = 4;
+		still.Rows = 2;
+		still.NumOfFrames = 8;
 		Host.Step();
+		Same(still.frames[0], still.guiTexture.texture);
 		Equal(new Rect(-25, -13, 25, 13), image.guiTexture.pixelInset);
 		Equal(28, text.guiText.fontSize);
 		string seen = "";
 		for (int i = 0; i < 60; i++, Host.Step())
 			if (!seen.EndsWith(Tile(anim))) seen += Tile(anim);
-		StartsWith("0123456", seen);
+		StartsWith("01234567", seen);
 		Contains("0", seen.Substring(1));
 	}
 }
