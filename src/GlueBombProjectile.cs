@@ -1,7 +1,8 @@
 /*
  * Launched with the owner's velocity plus an outward burst, it is pulled 0.8 units toward
  * TargetPoint every physics step. On its first collision it spawns a glue area on the ground
- * below, passing on SlowFactor and LifeSpan, then destroys itself.
+ * below (where it is, with no ground below), passing on SlowFactor and LifeSpan, then destroys
+ * itself.
  */
 using UnityEngine;
 
@@ -14,6 +15,7 @@ public class GlueBombProjectile : MonoBehaviour
 	public GameObject AreaGoobPrefab;
 	public float SlowFactor;
 	public float LifeSpan;
+	private bool exploded;
 
 	//Lifecycle
 	void Start()
@@ -35,8 +37,12 @@ public class GlueBombProjectile : MonoBehaviour
 
 	void Explode()
 	{
+		// Two colliders touched in one physics step explode it once.
+		if (exploded) return;
+		exploded = true;
 		RaycastHit hit;
-		Physics.Raycast(transform.position, Vector3.down, out hit, Mathf.Infinity, 256);
+		if (!Physics.Raycast(transform.position, Vector3.down, out hit, Mathf.Infinity, 256))
+			hit.point = transform.position;
 
 		GameObject go = Instantiate(AreaGoobPrefab, hit.point, Quaternion.identity) as GameObject;
 		GlueAreaEffect glueArea = go.GetComponent<GlueAreaEffect>();

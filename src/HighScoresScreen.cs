@@ -14,12 +14,13 @@ public class HighScoresScreen : MonoBehaviour {
 	
 	private void HandleSeeAllScoresButton(object sender, System.EventArgs e) {
 		Application.ExternalEval(
-			"window.open('"+ServerMessenger.ScoreBoardAddress+"?Level="+"','_blank')"
+			"window.open('"+ServerMessenger.ScoreBoardAddress+"?Level="+(int)Globals.CurrentLevel+"','_blank')"
 		);
 	}
 	
 	public void Activate() {
 		serverMessage.SetText("Retrieving...");
+		highlight.gameObject.SetActive(false);
 		StartCoroutine("GetHighScores");
 	}
 	

@@ -126,13 +126,15 @@ public class Player : MonoBehaviour
 					else MyMelon.Turn = 0;
 				}
 	
-				// Steers only when exactly one side is pressed, using the pressure of the last
-				// qualifying touch; both sides or none drives straight.
-				if ((left && !right) || (right && !left))
+				// A held steering button keeps the turn it set above. Otherwise steers only when
+				// exactly one side is pressed, using the pressure of the last qualifying touch; both
+				// sides or none drives straight.
+				bool buttonSteering = leftButton.Touching || rightButton.Touching;
+				if (!buttonSteering && ((left && !right) || (right && !left)))
 				{
 					MyMelon.Turn = pressure * MyMelon.MaxTurn;
 				}
-				else
+				else if (!buttonSteering)
 				{
 					MyMelon.Turn = 0;
 				}

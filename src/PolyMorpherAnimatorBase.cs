@@ -44,7 +44,14 @@ public class PolyMorpherAnimatorBase : MonoBehaviour
 		m_shape10 = onShape < m_morpher.m_vertexShapeKey.Count ? m_morpher.m_vertexShapeKey[onShape++].weight : 0;
 		m_shape11 = onShape < m_morpher.m_vertexShapeKey.Count ? m_morpher.m_vertexShapeKey[onShape++].weight : 0;
 		m_shape12 = onShape < m_morpher.m_vertexShapeKey.Count ? m_morpher.m_vertexShapeKey[onShape++].weight : 0;
-		m_shape13 = onShape < m_morpher.m_vertexShapeKey.Count ? m_morpher.m_vertexShapeKey[onShape++].weight : 0;	
+		m_shape13 = onShape < m_morpher.m_vertexShapeKey.Count ? m_morpher.m_vertexShapeKey[onShape++].weight : 0;
+		m_shape14 = onShape < m_morpher.m_vertexShapeKey.Count ? m_morpher.m_vertexShapeKey[onShape++].weight : 0;
+		m_shape15 = onShape < m_morpher.m_vertexShapeKey.Count ? m_morpher.m_vertexShapeKey[onShape++].weight : 0;
+		m_shape16 = onShape < m_morpher.m_vertexShapeKey.Count ? m_morpher.m_vertexShapeKey[onShape++].weight : 0;
+		m_shape17 = onShape < m_morpher.m_vertexShapeKey.Count ? m_morpher.m_vertexShapeKey[onShape++].weight : 0;
+		m_shape18 = onShape < m_morpher.m_vertexShapeKey.Count ? m_morpher.m_vertexShapeKey[onShape++].weight : 0;
+		m_shape19 = onShape < m_morpher.m_vertexShapeKey.Count ? m_morpher.m_vertexShapeKey[onShape++].weight : 0;
+		m_shape20 = onShape < m_morpher.m_vertexShapeKey.Count ? m_morpher.m_vertexShapeKey[onShape++].weight : 0;
 	}
 	
 	private void Update()

@@ -20,7 +20,7 @@ public class PolyMorpherBend : PolyMorpherModifier
 			radius = 1/(m_force * m_weight) + Mathf.Sign(m_force) * m_radius * m_weight * pmrf.m_mesh.bounds.size.x;
 			break;
 			case eAxis.Z:
-			radius = 1/(m_force * m_weight) + Mathf.Sign(m_force) * m_radius * m_weight * pmrf.m_mesh.bounds.size.y;
+			radius = 1/(m_force * m_weight) + Mathf.Sign(m_force) * m_radius * m_weight * pmrf.m_mesh.bounds.size.x;
 			break;
 		}
 	}
@@ -71,7 +71,9 @@ public class PolyMorpherBend : PolyMorpherModifier
 			if(Mathf.Abs(m_force * m_weight) > 0.0001f)
 			{
 		
-				float angleRot = Mathf.PI/2 + m_force * m_weight * (currentOnBendVector - m_startPoint).magnitude;
+				// Past the end point the angle stays at the end's and the rest runs on straight.
+				float bent = t2 * (m_endPoint - m_startPoint).magnitude;
+				float angleRot = Mathf.PI/2 + m_force * m_weight * bent;
 		
 				// Apply generic morph defore center pivot line
 				v = Vector3.zero;
@@ -80,6 +82,7 @@ public class PolyMorpherBend : PolyMorpherModifier
 				v += - Mathf.Cos(angleRot) * (radius + offset) * bendVector.normalized;
 				v += l * (Mathf.Sin(angleRot) * (radius + offset) - radius);
 				v += zComportment;
+				v += (Mathf.Sin(angleRot) * bendVector + Mathf.Cos(angleRot) * l) * ((currentOnBendVector - m_startPoint).magnitude - bent);
 				if(m_axis == eAxis.Z)
 					v.z += (m_force > 0 ? m_startPoint.z : m_startPoint.z);
 				if(m_axis == eAxis.Y)

@@ -14,7 +14,7 @@ public class PolyMorpherCubify : PolyMorpherModifier
 		
 		float diag = Mathf.Sqrt(3);
 		Vector3 tmp = v - m_centerPoint;
-		if(tmp.magnitude < diag || !m_localMorph)
+		if(tmp.magnitude < m_side * diag || !m_localMorph)
 		{
 			Vector3 b = tmp.normalized * m_side * diag + m_centerPoint;
 			b.x = Mathf.Clamp(b.x-m_centerPoint.x, -m_side, m_side)+m_centerPoint.x;

@@ -8,6 +8,7 @@ public class TNTProjectile : MonoBehaviour
 	public GameObject ExplosionPrefab;
 	public float ExplosionRadius;
 	public float Damage;
+	private bool exploded;
 	
 	void Start()
 	{
@@ -28,8 +29,12 @@ public class TNTProjectile : MonoBehaviour
 	
 	void Explode()
 	{
+		// Two colliders touched in one physics step explode it once.
+		if (exploded) return;
+		exploded = true;
 		RaycastHit hit;
-		Physics.Raycast(transform.position, Vector3.down, out hit, Mathf.Infinity, 1 << 8);
+		if (!Physics.Raycast(transform.position, Vector3.down, out hit, Mathf.Infinity, 1 << 8))
+			hit.point = transform.position;
 		Instantiate(ExplosionPrefab, hit.point, Quaternion.identity);
 		
 		// melon layer (12) Or chicken layer (10)

@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class TractorWaypoint : MonoBehaviour {
 	
-	// Use this to give a Waypoint's Y axis its geometry's value.
+	// Use this to give a Waypoint's Y axis its geometry's value, when layer-8 ground lies below it.
 	// Without this, the tractor may be too high off the ground.
 	public bool Initialize;
 	
@@ -17,8 +17,8 @@ public class TractorWaypoint : MonoBehaviour {
 		if (Initialize) { 
 			RaycastHit hit;
 			// The mask 1 << 8 limits the ray to colliders on layer 8.
-			Physics.Raycast(transform.position, Vector3.down, out hit, Mathf.Infinity, 1 << 8);
-			transform.position = hit.point;
+			if (Physics.Raycast(transform.position, Vector3.down, out hit, Mathf.Infinity, 1 << 8))
+				transform.position = hit.point;
 		}
 	}
 

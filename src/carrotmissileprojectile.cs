@@ -23,6 +23,7 @@ public class CarrotMissileProjectile : MonoBehaviour
 
 	//State
 	private bool ready;
+	private bool exploded;
 	private float nextSeekTime;
 	private float seekInterval = 0.2f;
 
@@ -147,6 +148,9 @@ public class CarrotMissileProjectile : MonoBehaviour
 
 	void Explode()
 	{
+		// Two triggers touched in one physics step explode it once.
+		if (exploded) return;
+		exploded = true;
 		// Cancels the tween and the pending timed Explode so neither runs after the missile is
 		// gone.
 		LeanTween.cancel(this.gameObject);

@@ -1,6 +1,7 @@
 /*
  * Spins this transform about its local left axis by the distance Target moved since the previous
- * LateUpdate times -SpinFactor, scaled by JumpDampening while Target is off the ground.
+ * LateUpdate (or since Start) times -SpinFactor, scaled by JumpDampening while Target is off the
+ * ground.
  */
 using UnityEngine;
 
@@ -13,6 +14,11 @@ public class VelocitySpinner : MonoBehaviour
     private Vector3 lastLocation;
 	private float spinSpeed;
     
+	void Start()
+	{
+		lastLocation = Target.transform.position;
+	}
+
     void LateUpdate()
     {
 		spinSpeed = (Target.transform.position - lastLocation).magnitude * -SpinFactor;

@@ -105,10 +105,9 @@ public class AmbientTests
 		line.gameObject.AddComponent<LaserEffect>();
 		GameObject target = Box("Target", V(50, 1, 10), Vector3.one);
 
-		Step();
-		float angle = Vector3.Angle(Vector3.forward, spinner.transform.forward) * Mathf.Deg2Rad;
+		float angle = 0;
 		Vector3 last = racer.transform.position;
-		for (int i = 0; i < 60; i++)
+		for (int i = 0; i < 61; i++)
 		{
 			Step();
 			angle += Vector3.Distance(last, last = racer.transform.position) * (spinner.Target.IsGrounded() ? 0.1f : 0.05f);

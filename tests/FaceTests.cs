@@ -184,8 +184,8 @@ public class MorphTests
 		GameObject go = RaceLevel.Make("Morph", null);
 		T modifier = go.AddComponent<T>();
 		modifier.m_weight = weight;
-		set(modifier);
 		Morpher(go).m_modifiers.Add(modifier);
+		set(modifier);
 		go.SetActive(true);
 		Step();
 		return go.GetComponent<MeshFilter>().mesh.vertices;
@@ -201,9 +201,21 @@ public class MorphTests
 		v = Reshape<PolyMorpherSpherify>(1f, s => s.m_radius = 1.2f);
 		Near(V(1.2f, 0, 0), v[1]);
 		Near(Quad[3], v[3]);
-		v = Reshape<PolyMorpherCubify>(1f, c => c.m_side = 0.5f);
-		Near(V(0.5f, 0.5f, 0), v[3]);
+		// A local cubify reaches the corners of its own cube: v[1] within it, v[3] beyond it.
+		v = Reshape<PolyMorpherCubify>(1f, c => c.m_side = 0.8f);
+		Near(V(0.8f, 0, 0), v[1]);
+		Near(Quad[3], v[3]);
 		v = Reshape<PolyMorpherBend>(1f, b => { });
 		Near(V(3 * Mathf.Sin(1), 3 * Mathf.Cos(1) - 2, 0), v[3]);
+		// Bending along z curls towards x, so the radius takes the mesh's x extent (1), not its y (3).
+		v = Reshape<PolyMorpherBend>(1f, b =>
+		{
+			b.m_axis = PolyMorpherModifier.eAxis.Z;
+			PolyMorpher m = b.GetComponent<PolyMorpher>();
+			m.m_originalVertexList = new[] { Vector3.zero, Vector3.right, V(0, 3, 0), Vector3.forward, Vector3.zero };
+			m.m_originalMesh.vertices = m.m_originalVertexList;
+			m.m_originalMesh.RecalculateBounds();
+		});
+		Near(V(2 * Mathf.Cos(1) - 2, 0, 2 * Mathf.Sin(1)), v[3]);
 	}
 }

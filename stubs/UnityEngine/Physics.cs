@@ -128,7 +128,7 @@ namespace UnityEngine
 
 	public struct RaycastHit
 	{
-		public Vector3 point { get; internal set; }
+		public Vector3 point { get; set; }
 		public float distance { get; internal set; }
 	}
 
