@@ -43,11 +43,10 @@ public class AnimatedGUI : MonoBehaviour {
 		tileHeight = SpriteSheet.height/Rows;
 
 		// Determine the scale factor based on the current screen width.
-		float scale = (float)Screen.width/(float)BaseWidth;
+		float scale = (float)Screen.width/BaseWidth;
 
 		// Create a new rectangle, then pass that into GUITexture's pixelInset.
-		Rect rect;
-		rect = new Rect();
+		Rect rect = new Rect();
 		rect.width = (tileWidth*scale);
 		// The height keeps the tile's aspect ratio: a 256 by 128 tile at scale 0.5 becomes 128 by
 		// 64.
@@ -67,7 +66,7 @@ public class AnimatedGUI : MonoBehaviour {
 		int tY = Rows - 1;
 		int c = 0;
 		for(int i = 0; i < NumOfFrames; i++) {
-			int tX = tileWidth * (c);
+			int tX = tileWidth * c;
 			int dY = tileHeight * tY;
 			
 			Color[] pixels = SpriteSheet.GetPixels(tX, dY, tileWidth, tileHeight);

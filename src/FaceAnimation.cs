@@ -87,11 +87,11 @@ public class FaceAnimation : MonoBehaviour
 	void UpdateFrame ()
 	{
 
-		float row = currentFrame % (TileX * TileY);
+		float index = currentFrame % (TileX * TileY);
 		Vector2 size = new Vector2 (1.0f / TileX, 1.0f / TileY);
 
-		float u = Mathf.Floor (row % TileX);
-		float v = Mathf.Floor (row / TileX);
+		float u = Mathf.Floor (index % TileX);
+		float v = Mathf.Floor (index / TileX);
 
 		Vector2 offset = new Vector2 (u * size.x, 1.0f - size.y - (v * size.y));
 		

@@ -117,10 +117,9 @@ public class GatlingSeedGun : Powerup
 		barrelFlash.gameObject.SetActive(true);
 		Invoke("FlashOff", FireRate / 2);
 
-		Vector3 bulletOffset = barrelOffset;
 		// The barrel offset is converted from gun space to world space, so each bullet leaves
 		// where the flash sits, facing the gun's direction.
-		GameObject bulletGO = Instantiate(BulletPrefab, gunTransform.TransformPoint(bulletOffset), gunTransform.rotation) as GameObject;
+		GameObject bulletGO = Instantiate(BulletPrefab, gunTransform.TransformPoint(barrelOffset), gunTransform.rotation) as GameObject;
 		GatlingBullet bullet = bulletGO.GetComponent<GatlingBullet>();
 		bullet.Owner = Owner;
 

@@ -29,23 +29,23 @@ public class HighScoresScreen : MonoBehaviour {
 		form.AddField("action", "highscores");
 		form.AddField("level", ((int)Globals.CurrentLevel).ToString());
 		
-		WWW muppetsWWW = new WWW(ServerMessenger.ScoreServerAddress, form);
+		WWW www = new WWW(ServerMessenger.ScoreServerAddress, form);
 		
-		while(!muppetsWWW.isDone && string.IsNullOrEmpty(muppetsWWW.error)) { yield return null; }
+		while(!www.isDone && string.IsNullOrEmpty(www.error)) { yield return null; }
 		
-		if(!string.IsNullOrEmpty(muppetsWWW.error)) {
-			Debug.Log("WWW Error: "+muppetsWWW.error);
+		if(!string.IsNullOrEmpty(www.error)) {
+			Debug.Log("WWW Error: "+www.error);
 			serverMessage.SetText("Sorry, we can't connect :(");
 			yield break;
 		}
 		
-		Debug.Log("WWW Result = "+muppetsWWW.text);
-		if(muppetsWWW.text.StartsWith("success|")) {
+		Debug.Log("WWW Result = "+www.text);
+		if(www.text.StartsWith("success|")) {
 			serverMessage.SetText(string.Empty);
 			scoresList.gameObject.SetActive(true);
 			seeAllScoresButton.gameObject.SetActive(true);
 			string[] topScores =
-				muppetsWWW.text.Replace("success|topScores[", string.Empty).Replace("]", string.Empty).Split("_"[0]);
+				www.text.Replace("success|topScores[", string.Empty).Replace("]", string.Empty).Split("_"[0]);
 			for(int i = 0; i < topScores.Length; i++) {
 				if(topScores[i] == string.Empty) { break ; }
 				string[] parts = topScores[i].Split(","[0]);

@@ -10,6 +10,6 @@ public class IOSTest : MonoBehaviour
 		rotation.x = -Input.acceleration.y;
 		rotation.z = Input.acceleration.x;
 		
-		transform.Rotate (new Vector3 (rotation.x, rotation.y, rotation.z)*2f);
+		transform.Rotate (rotation*2f);
 	}
 }

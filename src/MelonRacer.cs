@@ -195,20 +195,20 @@ public class MelonRacer : Damageable, System.IComparable
 			Motor.movement.maxGroundAcceleration = originalAcceleration + PowerupAccelerationBoost;
 			
 			
-			float dist = Turn;
-			if (Mathf.Abs(dist) > MaxTurn)
+			float turnAngle = Turn;
+			if (Mathf.Abs(turnAngle) > MaxTurn)
 			{
-				dist = MaxTurn;
+				turnAngle = MaxTurn;
 				if( Turn < 0)
 				{
-					dist *= -1;
+					turnAngle *= -1;
 				}
 			}
 			
 			newRot = Quaternion.Euler(
 				new Vector3(
 					transform.rotation.eulerAngles.x, 
-					transform.rotation.eulerAngles.y + dist, 
+					transform.rotation.eulerAngles.y + turnAngle, 
 					transform.rotation.eulerAngles.z)
 				);
 			

@@ -84,11 +84,11 @@ public class PolyMorpherBend : PolyMorpherModifier
 				v += zComportment;
 				v += (Mathf.Sin(angleRot) * bendVector + Mathf.Cos(angleRot) * l) * ((currentOnBendVector - m_startPoint).magnitude - bent);
 				if(m_axis == eAxis.Z)
-					v.z += (m_force > 0 ? m_startPoint.z : m_startPoint.z);
+					v.z += m_startPoint.z;
 				if(m_axis == eAxis.Y)
-					v.y += (m_force > 0 ? m_startPoint.y : m_startPoint.y);
+					v.y += m_startPoint.y;
 				if(m_axis == eAxis.X)
-					v.x += (m_force > 0 ? m_startPoint.x : m_startPoint.x);
+					v.x += m_startPoint.x;
 			}
 		}
 		

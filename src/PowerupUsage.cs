@@ -7,11 +7,11 @@ public class PowerupUsage : MonoBehaviour {
 	private float updateInterval = 0.01f;
 	
 	public void Init(){
-		player = ((GameObject)GameObject.FindGameObjectWithTag("Player")).GetComponent<MelonRacer>();
-		player.PowerupPickedUp += PlayerhandlePowerupPickedUp;
+		player = GameObject.FindGameObjectWithTag("Player").GetComponent<MelonRacer>();
+		player.PowerupPickedUp += PlayerPowerupPickedUp;
 	}
 	
-	void PlayerhandlePowerupPickedUp (object sender, System.EventArgs e)
+	void PlayerPowerupPickedUp (object sender, System.EventArgs e)
 	{
 		if(player.CurrentPowerup.MaxEnergy > 0 ){
 			InvokeRepeating("UpdateCircle", 0.0f, updateInterval);
